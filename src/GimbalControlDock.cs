@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using gdGCS;
 using MavLinkNet;
-using Translate;
 using System.Threading;
 using System.Drawing;
 using System.Reflection;
@@ -642,7 +641,7 @@ namespace GimbalControlPlugin
         private void UpdateCameraInfoTooltip()
         {
             var myType = MainView.MavConnection.CurrentState.GetType();
-            if (myType.GetMethod("NvSysReport") != null)
+            if (myType.GetProperty("NvSysReport") != null)
             {
                 MavLinkNet.UasV2Extension.SysReport sysRep = MainView.MavConnection.CurrentState.NvSysReport;
                 System.Text.StringBuilder tip = new System.Text.StringBuilder();
@@ -1203,8 +1202,8 @@ namespace GimbalControlPlugin
             this.GND_Crs_Table.Controls.Add(this.GND_CRS_Lon_Value, 1, 1);
             this.GND_Crs_Table.Controls.Add(this.GND_CRS_Lat_Value, 0, 1);
             this.GND_Crs_Table.Controls.Add(this.GND_CRS_Alt_Name, 2, 0);
-            this.GND_Crs_Table.Controls.Add(this.GND_CRS_Lat_Name, 1, 0);
-            this.GND_Crs_Table.Controls.Add(this.GND_CRS_Lon_Name, 0, 0);
+            this.GND_Crs_Table.Controls.Add(this.GND_CRS_Lat_Name, 0, 0);
+            this.GND_Crs_Table.Controls.Add(this.GND_CRS_Lon_Name, 1, 0);
             this.GND_Crs_Table.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.GND_Crs_Table.Location = new System.Drawing.Point(0, 143);
             this.GND_Crs_Table.Name = "GND_Crs_Table";

@@ -77,6 +77,14 @@ namespace GimbalControlPlugin
         /// ignored without any message.
         /// </summary>
         private const int maxGotoHereDistance = 2000;
+        /// <summary>
+        /// How long DoCommand waits for a COMMAND_ACK before it sends again, in milliseconds.
+        /// </summary>
+        private const int commandAckTimeout = 1000;
+        /// <summary>
+        /// The last COMMAND_ACK of each command; DoCommand waits on it under its lock.
+        /// </summary>
+        private readonly Dictionary<MavCmd, UasCommandAck> commandAcks = new Dictionary<MavCmd, UasCommandAck>();
 
         /// <summary>
         /// Subscribes to the transport's packet event, so every incoming packet runs
@@ -174,6 +182,14 @@ namespace GimbalControlPlugin
                                 DoCommandFast(MavCmd.RequestMessage, (float)MavlinkMessageType.FLIGHT_INFORMATION, 0, 0, 0, 0, 0, 0);
                             }
                         }
+                    }
+                    break;
+                case MavLinkNet.MavlinkMessageType.COMMAND_ACK:
+                    lock (commandAcks)
+                    {
+                        var ack = (message as UasCommandAck);
+                        commandAcks[ack.Command] = ack;
+                        System.Threading.Monitor.PulseAll(commandAcks);
                     }
                     break;
                 case MavLinkNet.MavlinkMessageType.SYS_STATUS:
@@ -736,6 +752,39 @@ namespace GimbalControlPlugin
         {
             return DoCommandFast(sysid, compid, actionid, p1, p2, p3, p4, p5, p6, p7);
         }
+        /// <summary>
+        /// Sends COMMAND_LONG to the tracked vehicle and, when requireack is set, waits for its
+        /// COMMAND_ACK, sending again up to retries times while none comes. The callback, when given,
+        /// gets whether the command was accepted, which is also returned. Without requireack it sends
+        /// once, like DoCommandFast.
+        /// </summary>
+        public bool DoCommand(MavCmd actionid, float p1, float p2, float p3, float p4, float p5, float p6, float p7, int retries = 3, Action<bool> callback = null, bool requireack = true)
+        {
+            if (!requireack)
+            {
+                return DoCommandFast(actionid, p1, p2, p3, p4, p5, p6, p7);
+            }
+
+            UasCommandAck ack = null;
+            lock (commandAcks)
+            {
+                commandAcks.Remove(actionid);
+                for (int tries = 0; tries < retries && ack == null; tries++)
+                {
+                    DoCommandFast(actionid, p1, p2, p3, p4, p5, p6, p7);
+                    var deadline = DateTime.Now.AddMilliseconds(commandAckTimeout);
+                    while (!commandAcks.TryGetValue(actionid, out ack) && DateTime.Now < deadline)
+                    {
+                        System.Threading.Monitor.Wait(commandAcks, (int)Math.Max(0, (deadline - DateTime.Now).TotalMilliseconds));
+                    }
+                }
+            }
+
+            bool accepted = ack != null && ack.Result == MavResult.Accepted;
+            callback?.Invoke(accepted);
+            return accepted;
+        }
+
         /// <summary>
         /// Sends COMMAND_LONG without waiting for an acknowledgement. The return value is always
         /// true, even when there is no connection.
