@@ -150,6 +150,17 @@ namespace DarkUI.Controls
             Renderer = new DarkMenuRenderer();
         }
 
+        /// <summary>
+        /// The menu opened last, so a test can pick its entries as a user would.
+        /// </summary>
+        public static DarkContextMenu LastOpened { get; private set; }
+
+        protected override void OnOpened(EventArgs e)
+        {
+            LastOpened = this;
+            base.OnOpened(e);
+        }
+
         private class DarkMenuRenderer : ToolStripRenderer
         {
             protected override void OnRenderToolStripBackground(ToolStripRenderEventArgs e)
