@@ -77,6 +77,18 @@ namespace GimbalControlPlugin
         // запускается после того как VFS была проинициализирована, но само ПО еще не запущено
         public void Run()
         {
+            // The arguments are copied first, because the dock reads them when it is created below.
+            // StartupArgs is read by reflection, so the host's MainView does not have to expose
+            // that property. If it is absent or null, StartupArgs stays unset.
+            Type type = gdGCS.MainView.GetInstance().GetType();
+
+            if (type.GetProperty("StartupArgs") != null && type.GetProperty("StartupArgs").GetValue(gdGCS.MainView.GetInstance()) != null)
+            {
+                string[] gcsArgs = (string[])type.GetProperty("StartupArgs").GetValue(gdGCS.MainView.GetInstance());
+                // The host's array is copied, so later changes to it do not reach this plug-in.
+                StartupArgs = new string[gcsArgs.Length];
+                Array.Copy(gcsArgs, StartupArgs, gcsArgs.Length);
+            }
 
             // Colibri and pluginUI are created only once and reused if Run is called again.
             if (Colibri is null)
@@ -168,18 +180,6 @@ namespace GimbalControlPlugin
 
             MainView.Connected += MainView_Connected;
             MainView.Disconnected += MainView_Disconnected;
-
-            // StartupArgs is read by reflection, so the host's MainView does not have to expose
-            // that property. If it is absent or null, StartupArgs stays unset.
-            Type type = gdGCS.MainView.GetInstance().GetType();
-
-            if (type.GetProperty("StartupArgs") != null && type.GetProperty("StartupArgs").GetValue(gdGCS.MainView.GetInstance()) != null)
-            {
-                string[] gcsArgs = (string[])type.GetProperty("StartupArgs").GetValue(gdGCS.MainView.GetInstance());
-                // The host's array is copied, so later changes to it do not reach this plug-in.
-                StartupArgs = new string[gcsArgs.Length];
-                Array.Copy(gcsArgs, StartupArgs, gcsArgs.Length);
-            }
         }
 
         /// <summary>

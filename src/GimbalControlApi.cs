@@ -191,9 +191,6 @@ namespace JoystickControlApi
 
             if (!Device.Connected)
             {
-                // The stick is taken as centred, so one last update can stop the camera.
-                Take(new float[0], new int[0]);
-                gotJoystickUpdate?.Invoke(this, EventArgs.Empty);
                 joystickDisconnected?.Invoke(this, EventArgs.Empty);
                 return;
             }

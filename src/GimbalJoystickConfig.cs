@@ -17,8 +17,6 @@ namespace GimbalControlPlugin
         private readonly ComboBox joystickCombo;
         private readonly NumericUpDown pilotAngle;
         private readonly ButtonsGridControl buttonsGrid;
-        /// <summary>Set while the controls are filled, so that filling them saves nothing.</summary>
-        private bool loading;
 
         public GimbalJoystickConfig()
         {
@@ -66,7 +64,7 @@ namespace GimbalControlPlugin
             content.Controls.Add(buttonsGrid);
             Controls.Add(content);
 
-            loading = true;
+            // The handlers are attached after filling, so filling saves nothing.
             string device = JoystickDevice.Current.Name;
             string saved = Settings.Default.JoystickName;
             joystickCombo.Items.Add(device);
@@ -74,8 +72,6 @@ namespace GimbalControlPlugin
                 joystickCombo.Items.Add(saved);
             joystickCombo.SelectedItem = string.IsNullOrEmpty(saved) ? device : saved;
             pilotAngle.Value = (decimal)Math.Max(0f, Math.Min(90f, Settings.Default.PilotAngle));
-            loading = false;
-
             joystickCombo.SelectedIndexChanged += JoystickCombo_SelectedIndexChanged;
             pilotAngle.ValueChanged += PilotAngle_ValueChanged;
 
@@ -88,7 +84,7 @@ namespace GimbalControlPlugin
 
         private void JoystickCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (loading || joystickCombo.SelectedItem == null)
+            if (joystickCombo.SelectedItem == null)
                 return;
             Settings.Default.JoystickName = (string)joystickCombo.SelectedItem;
             Settings.Default.Save();
@@ -96,8 +92,6 @@ namespace GimbalControlPlugin
 
         private void PilotAngle_ValueChanged(object sender, EventArgs e)
         {
-            if (loading)
-                return;
             Settings.Default.PilotAngle = (float)pilotAngle.Value;
             Settings.Default.Save();
         }

@@ -108,8 +108,8 @@ namespace gdGCS
     {
         public GDMap GDMap = new GDMap();
         public GMapControl MainMap { get { return GDMap.MapControl; } }
-        public ContextMenuStrip MapActionsMenu = new ContextMenuStrip();
-        public ContextMenuStrip MapPlanningToolsMenu = new ContextMenuStrip();
+        public ContextMenuStrip MapActionsMenu = new DarkUI.Controls.DarkContextMenu();
+        public ContextMenuStrip MapPlanningToolsMenu = new DarkUI.Controls.DarkContextMenu();
 
         public DockMap()
         {

@@ -49,6 +49,7 @@ namespace GimbalControlPlugin.Tests
             Assert.Equal(new[] { "Refine camera position", "", "Point Camera Here", "Loiter here and PTC" }, MainView._dockMap.MapActionsMenu.Items.Cast<ToolStripItem>().Select(i => i.Text));
             Assert.Equal("Point Camera Here", MainView._dockMap.MapPlanningToolsMenu.Items[0].Text);
             Assert.True(f.Plugin.gimbalOverlayTimer.Enabled);
+            Assert.True(f.EnabledOnConnect);
         }
 
         [Fact]
@@ -194,6 +195,46 @@ namespace GimbalControlPlugin.Tests
             Assert.Equal(Color.FromArgb(50, 50, 50), f.Dock.gimbalMavIndication.OutlineColor);
             f.Ui(() => MainView.SwitchColorMode(true));
             Assert.Equal(Color.White, f.Dock.gimbalMavIndication.OutlineColor);
+        }
+
+        [Fact]
+        public void ToolbarButtonGivesTheJoystickTheCameraUntilUnplugged()
+        {
+            JoystickDevice.Current.Set("Joystick", true, new float[3], new int[0]);
+            int rows = f.Ui(() => f.Dock.GimbalTrackPoints.Items.Count);
+            f.Ui(() => f.Dock.BTN_ToggleJoystick.PerformClick());
+            Assert.True(GimbalControl.Colibri.IsCameraControlEnabled);
+
+            f.Plugin.RunOnClose();
+            Assert.True(GimbalControlPlugin.Properties.Settings.Default.JoysickWasActive);
+            Assert.False(GimbalControl.Colibri.IsCameraControlEnabled);
+            GimbalControlPlugin.Properties.Settings.Default.JoysickWasActive = false;
+            GimbalControlPlugin.Properties.Settings.Default.Save();
+            f.Ui(() => f.Dock.BTN_ToggleJoystick.PerformClick());
+
+            f.Feed("JOYSTICK axes=0.5,0,0 buttons=5");
+            Assert.Single(f.Link.Commands(MavCmd.DO_MOUNT_CONTROL));
+            Assert.True(HostFixture.WaitFor(() => f.Ui(() => f.Dock.GimbalTrackPoints.Items.Count) == rows + 1));
+
+            f.Feed("JOYSTICK connected=false", "JOYSTICK connected=true axes=0,0,0 buttons=");
+            Assert.False(GimbalControl.Colibri.IsCameraControlEnabled);
+            Assert.Single(f.Link.Commands(MavCmd.DO_MOUNT_CONTROL));
+        }
+
+        [Fact]
+        public void GearOpensTheSettingsAndRestoresControlWhenClosed()
+        {
+            f.Ui(() => f.Dock.BTN_ToggleJoystick.PerformClick());
+            Assert.True(GimbalControl.Colibri.IsCameraControlEnabled);
+            f.Ui(() => Raise(f.Dock.BTN_JoystickSettings, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0)));
+            var document = f.Ui(() => Application.OpenForms["NextVisionSettingsTool"]);
+            Assert.IsType<GimbalJoystickConfig>(f.Ui(() => document.Controls[0]));
+            Assert.False(GimbalControl.Colibri.IsCameraControlEnabled);
+
+            f.Ui(() => document.Close());
+            Assert.True(HostFixture.WaitFor(() => GimbalControl.Colibri.IsCameraControlEnabled));
+            f.Ui(() => f.Dock.BTN_ToggleJoystick.PerformClick());
+            Assert.False(GimbalControl.Colibri.IsCameraControlEnabled);
         }
     }
 }

@@ -15,6 +15,7 @@ namespace GimbalControlPlugin.Tests
         public MainView View;
         public GimbalControl Plugin;
         public TestTransport Link;
+        public bool EnabledOnConnect;
         internal GimbalControlDock Dock { get { return (GimbalControlDock)Plugin.pluginUI; } }
 
         public HostFixture()
@@ -22,7 +23,7 @@ namespace GimbalControlPlugin.Tests
             var ready = new ManualResetEvent(false);
             var thread = new Thread(() =>
             {
-                View = new MainView();
+                View = new MainView { StartupArgs = new[] { "--gim_enable", "1" } };
                 Link = new TestTransport();
                 MainView.MavConnection = new MAVConnection(Link);
                 var state = MainView.MavConnection.CurrentState;
@@ -34,6 +35,9 @@ namespace GimbalControlPlugin.Tests
                 {
                     Plugin.RunOnStart();
                     View.OnConnected();
+                    // --gim_enable turned joystick control on; the tests start with it off.
+                    EnabledOnConnect = GimbalControl.Colibri.IsCameraControlEnabled;
+                    Dock.BTN_ToggleJoystick.PerformClick();
                     ready.Set();
                 };
                 Application.Run(View);
