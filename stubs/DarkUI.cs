@@ -291,7 +291,7 @@ namespace DarkUI.Controls
         {
             var g = e.Graphics;
             using (var back = new SolidBrush(BackColor))
-            using (var selectedBack = new SolidBrush(Colors.LightBackground))
+            using (var selectedBack = new SolidBrush(Color.FromArgb(75, 110, 175)))
             {
                 g.FillRectangle(back, ClientRectangle);
                 for (int i = scrollRow; i < Items.Count; i++)
