@@ -25,6 +25,24 @@ static class Program
         var pluginUI = (Control)pluginType.GetProperty("pluginUI").GetValue(plugin);
         pluginUI.Dock = DockStyle.Right;
         mainView.Controls.Add(pluginUI);
+        if (plugin.isWidget)
+        {
+            // The window's entry stands under the plug-in's menu path; a click shows or hides it.
+            var menu = new MenuStrip();
+            var path = plugin.MenuPath.Split('/');
+            var items = menu.Items;
+            foreach (var name in path.Take(path.Length - 1))
+            {
+                var parent = new ToolStripMenuItem(name);
+                items.Add(parent);
+                items = parent.DropDownItems;
+            }
+            var entry = new ToolStripMenuItem(path.Last()) { Checked = true, CheckOnClick = true };
+            entry.CheckedChanged += (s, e) => pluginUI.Visible = entry.Checked;
+            items.Add(entry);
+            mainView.Controls.Add(menu);
+            mainView.MainMenuStrip = menu;
+        }
         mainView.Shown += (s, e) =>
         {
             plugin.RunOnStart();

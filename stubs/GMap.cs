@@ -153,7 +153,8 @@ namespace GMap.NET.WindowsForms
 
         public ObservableCollection<GMapOverlay> Overlays { get; } = new ObservableCollection<GMapOverlay>();
 
-        /// <summary>True skips the next repaint tick, after which it is reset to false.</summary>
+        /// <summary>Set by callers while they rebuild overlays; the repaint tick goes on regardless,
+        /// as the host repaints its map whatever the overlays do.</summary>
         public bool HoldInvalidation { get; set; }
 
         public PointLatLng Position
@@ -207,11 +208,6 @@ namespace GMap.NET.WindowsForms
 
         private void RepaintTimer_Tick(object sender, EventArgs e)
         {
-            if (HoldInvalidation)
-            {
-                HoldInvalidation = false;
-                return;
-            }
             Invalidate();
         }
 

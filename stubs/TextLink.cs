@@ -65,6 +65,13 @@ namespace MavLinkNet
                     fields.TryGetValue("buttons", out value) ? value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray() : null);
                 return;
             }
+            if (words[0] == "DISCONNECT" || words[0] == "CONNECT")
+            {
+                // The host raises these on its UI thread when its user disconnects or connects the link.
+                var view = MainView.GetInstance();
+                view.Invoke(words[0] == "CONNECT" ? new Action(view.OnConnected) : view.OnDisconnected);
+                return;
+            }
             string typeName = "MavLinkNet.Uas" + string.Concat(words[0].Split('_').Select(p => p.Substring(0, 1) + p.Substring(1).ToLowerInvariant()));
             var message = (UasMessage)Activator.CreateInstance(Type.GetType(typeName, true));
             var packet = new MavLinkPacketBase { Message = message, SystemId = 1, ComponentId = 1 };

@@ -41,11 +41,37 @@ namespace GimbalControlPlugin.Tests
             f.Ui(() =>
             {
                 List.SelectItem(row);
-                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(List, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0) });
-                var menu = DarkContextMenu.LastOpened;
+                var menu = RightClick();
+                Assert.NotNull(menu);
                 menu.Items.Cast<ToolStripItem>().First(i => i.Text == entry).PerformClick();
                 menu.Close();
             });
+        }
+
+        /// <summary>
+        /// Right-clicks the list; the menu it opens, or null.
+        /// </summary>
+        private DarkContextMenu RightClick()
+        {
+            var before = DarkContextMenu.LastOpened;
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(List, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0) });
+            return DarkContextMenu.LastOpened != before ? DarkContextMenu.LastOpened : null;
+        }
+
+        [Fact]
+        public void AfterDisconnectAndConnectDeleteRemovesOneRow()
+        {
+            Snapshot(50.3, 30.3);
+            Snapshot(50.4, 30.4);
+            int rows = f.Ui(() => List.Items.Count);
+
+            f.Feed("DISCONNECT");
+            Assert.Null(f.Ui(() => RightClick()));
+            f.Feed("CONNECT");
+            Menu(rows - 1, "Delete selected");
+
+            Assert.Equal(rows - 1, f.Ui(() => List.Items.Count));
+            Assert.Equal(rows - 1, GimbalTrackPoints.GetInstance().GetAll().Count);
         }
 
         [Fact]
