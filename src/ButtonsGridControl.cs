@@ -63,6 +63,7 @@ namespace GimbalControlPlugin
         private void RenderDots(Graphics g, int locX, int locY, int width, int height)
         {
             Pen outline = new Pen(this.OutlineColor, 1);
+            SolidBrush labelBrush = new SolidBrush(this.OutlineColor);
 
             int Y = 0;
             int X = 0;
@@ -97,8 +98,11 @@ namespace GimbalControlPlugin
 
                 // Labels are 1-based and zero-padded, for example "01" to "32". The +2 nudges the
                 // two-digit text right inside the circle.
-                this.DrawTextInRectMiddle(g, new Rectangle(_x + 2, _y, diameter, diameter), (_i + 1).ToString("00"), 8, "Consolas", FontStyle.Regular, new SolidBrush(this.OutlineColor));
+                this.DrawTextInRectMiddle(g, new Rectangle(_x + 2, _y, diameter, diameter), (_i + 1).ToString("00"), 8, "Consolas", FontStyle.Regular, labelBrush);
             }
+
+            outline.Dispose();
+            labelBrush.Dispose();
         }
 
         /// <summary>
@@ -114,6 +118,7 @@ namespace GimbalControlPlugin
             float y = bounds.Y + (bounds.Height - textSize.Height) * 0.5f;
 
             g.DrawString(text, font, textColor, bounds.X, y);
+            font.Dispose();
         }
     }
     #endregion

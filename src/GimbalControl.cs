@@ -305,8 +305,9 @@ namespace GimbalControlPlugin
         /// </summary>
         private void MainView_Connected(object sender, EventArgs e)
         {
-            // System.Timers.Timer fires Elapsed on a thread-pool thread, not on the UI thread.
-            this.gimbalOverlayTimer = new Timer { Enabled = true, Interval = 250 };
+            // System.Timers.Timer raises Elapsed through the dock on the UI thread, which also
+            // paints the map and changes the snapshot list.
+            this.gimbalOverlayTimer = new Timer { Enabled = true, Interval = 250, SynchronizingObject = this.pluginUI };
             this.gimbalOverlayTimer.Elapsed += this.GimbalOverlayTimer_Tick;
             (pluginUI as GimbalControlDock).GimbalTrackPoints.Items.CollectionChanged += Items_CollectionChanged;
             (pluginUI as GimbalControlDock).GimbalTrackPoints.SelectedIndicesChanged += GimbalTrackPoints_SelectedIndicesChanged;

@@ -433,7 +433,7 @@ namespace GimbalControlPlugin
                 GimbalControl.Colibri.CameraControl.gotJoystickUpdate -= ColibriUpdateCamera;
                 if (GimbalControl.Colibri.CameraControl.GetType().GetEvent("joystickDisconnected") != null)
                     GimbalControl.Colibri.CameraControl.joystickDisconnected -= ColibriJoystickDisconnected;
-                BTN_ToggleJoystick.Image = Properties.Resources.camera_inactive_light;
+                BTN_ToggleJoystick.Image = (MainView.isDayMode) ? Properties.Resources.camera_inactive_light : Properties.Resources.camera_inactive_dark;
             }
         }
 
@@ -444,7 +444,7 @@ namespace GimbalControlPlugin
         {
             GimbalControl.Colibri.CameraControl.gotJoystickUpdate -= ColibriUpdateCamera;
             GimbalControl.Colibri.CameraControl.joystickDisconnected -= ColibriJoystickDisconnected;
-            BTN_ToggleJoystick.Image = Properties.Resources.camera_inactive_light;
+            BTN_ToggleJoystick.Image = (MainView.isDayMode) ? Properties.Resources.camera_inactive_light : Properties.Resources.camera_inactive_dark;
             GimbalControl.Colibri.DisableCameraControl();
         }
 
@@ -620,8 +620,8 @@ namespace GimbalControlPlugin
                         gimbalMavIndication.CamRoll = MainView.MavConnection.CurrentState.NvSysReport.roll;
                         gimbalMavIndication.CamFOV = MainView.MavConnection.CurrentState.NvSysReport.fov;
 
-                        GND_CRS_Lat_Value.Text = $"{MainView.MavConnection.CurrentState.gndCrsLat.ToString().Replace(',', '.'):F5}";
-                        GND_CRS_Lon_Value.Text = $"{MainView.MavConnection.CurrentState.gndCrsLon.ToString().Replace(',', '.'):F5}";
+                        GND_CRS_Lat_Value.Text = $"{MainView.MavConnection.CurrentState.gndCrsLat:F5}".Replace(',', '.');
+                        GND_CRS_Lon_Value.Text = $"{MainView.MavConnection.CurrentState.gndCrsLon:F5}".Replace(',', '.');
                         // The decimal comma is replaced so the display uses a point whatever the
                         // culture.
                         GND_CRS_Alt_Value.Text = $"{MainView.UnitsConverter.AltitudeToDisplayUnits(MainView.MavConnection.CurrentState.gndCrsAlt):0.0}".Replace(',', '.') + " " + MainView.UnitsConverter.GetAltitudeUnits;
@@ -893,19 +893,19 @@ namespace GimbalControlPlugin
                 return;
             if (!MainView.GetInstance().IsConnected)
                 return;
-            try
+            // Queued on the thread pool so the UI thread is not held while the command is
+            // sent. Exceptions from sending are caught and logged inside the work item.
+            ThreadPool.QueueUserWorkItem(delegate (object state)
             {
-                // Queued on the thread pool so the UI thread is not held while the command is
-                // sent. Exceptions inside the work item are not caught by the surrounding try.
-                ThreadPool.QueueUserWorkItem(delegate (object state)
+                try
                 {
                     MainView.MavConnection.DoCommand(MavCmd.PAYLOAD_POWER, 1f, 0f, 0f, 0f, 0f, 0f, 0f, 3, null, true);
-                });
-            }
-            catch (Exception ex)
-            {
-                MainView.log.Info("DockJoystick. PayloadOn_Click", ex);
-            }
+                }
+                catch (Exception ex)
+                {
+                    MainView.log.Info("DockJoystick. PayloadOn_Click", ex);
+                }
+            });
         }
 
         private void BTN_PayloadOff_Click(object sender, EventArgs e)
@@ -914,17 +914,17 @@ namespace GimbalControlPlugin
                 return;
             if (!MainView.GetInstance().IsConnected)
                 return;
-            try
+            ThreadPool.QueueUserWorkItem(delegate (object state)
             {
-                ThreadPool.QueueUserWorkItem(delegate (object state)
+                try
                 {
                     MainView.MavConnection.DoCommand(MavCmd.PAYLOAD_POWER, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 3, null, true);
-                });
-            }
-            catch (Exception ex)
-            {
-                MainView.log.Info("DockJoystick. PayloadOff_Click", ex);
-            }
+                }
+                catch (Exception ex)
+                {
+                    MainView.log.Info("DockJoystick. PayloadOff_Click", ex);
+                }
+            });
         }
 
         private void BTN_VTX_On_Click(object sender, EventArgs e)
@@ -933,18 +933,18 @@ namespace GimbalControlPlugin
                 return;
             if (!MainView.GetInstance().IsConnected)
                 return;
-            try
+            // VTX commands use fixed first parameters: 982 for on and 353 for off.
+            ThreadPool.QueueUserWorkItem(delegate (object state)
             {
-                // VTX commands use fixed first parameters: 982 for on and 353 for off.
-                ThreadPool.QueueUserWorkItem(delegate (object state)
+                try
                 {
                     MainView.MavConnection.DoCommandFast(1, 0, MavCmd.VTX_CONTROL, 982f, 0f, 0f, 0f, 0f, 0f, 0f);
-                });
-            }
-            catch (Exception ex)
-            {
-                MainView.log.Info("DockJoystick. VTX_On Click", ex);
-            }
+                }
+                catch (Exception ex)
+                {
+                    MainView.log.Info("DockJoystick. VTX_On Click", ex);
+                }
+            });
         }
 
         private void BTN_VTX_Off_Click(object sender, EventArgs e)
@@ -953,17 +953,17 @@ namespace GimbalControlPlugin
                 return;
             if (!MainView.GetInstance().IsConnected)
                 return;
-            try
+            ThreadPool.QueueUserWorkItem(delegate (object state)
             {
-                ThreadPool.QueueUserWorkItem(delegate (object state)
+                try
                 {
                     MainView.MavConnection.DoCommandFast(1, 0, MavCmd.VTX_CONTROL, 353f, 0f, 0f, 0f, 0f, 0f, 0f);
-                });
-            }
-            catch (Exception ex)
-            {
-                MainView.log.Info("DockJoystick. VTX_Off Click", ex);
-            }
+                }
+                catch (Exception ex)
+                {
+                    MainView.log.Info("DockJoystick. VTX_Off Click", ex);
+                }
+            });
         }
 
 

@@ -85,6 +85,10 @@ namespace GimbalControlPlugin
         /// The last COMMAND_ACK of each command; DoCommand waits on it under its lock.
         /// </summary>
         private readonly Dictionary<MavCmd, UasCommandAck> commandAcks = new Dictionary<MavCmd, UasCommandAck>();
+        /// <summary>
+        /// The connection time for which "No GPS connected" has been shown, so it is shown once.
+        /// </summary>
+        private DateTime noGpsWarningFor;
 
         /// <summary>
         /// Subscribes to the transport's packet event, so every incoming packet runs
@@ -205,7 +209,7 @@ namespace GimbalControlPlugin
                         if (connection != null)
                         {
                             // respond to pings
-                            connection.SendMessage(new UasPing { TimeUsec = ping.TimeUsec, Seq = ping.Seq, TargetSystem = sysid, TargetComponent = compid });
+                            connection.SendMessage(new UasPing { TimeUsec = ping.TimeUsec, Seq = ping.Seq, TargetSystem = packet.SystemId, TargetComponent = packet.ComponentId });
                         }
                     }
                     break;
@@ -674,7 +678,7 @@ namespace GimbalControlPlugin
                     // Text from other components of the tracked system is also logged, tagged with
                     // the component id.
                     if (packet.SystemId == sysid && packet.ComponentId != compid)
-                        currentState.AddMessage(text ?? "", string.Format("{0}", compid));
+                        currentState.AddMessage(text ?? "", string.Format("{0}", packet.ComponentId));
 
                     switch (severity)
                     {
@@ -723,12 +727,13 @@ namespace GimbalControlPlugin
 
             currentState.datetime = DateTime.Now;
 
-            // Warns once per packet, after 20 s connected, when telemetry is live and no
+            // Warns once per connection, after 20 s connected, when telemetry is live and no
             // GPS_RAW_INT has ever arrived.
             if (!currentState.GpsRawIntReceived && currentState.telemetryLostSeconds <= 3 && currentState.HeartBeat.IsValid)
             {
-                if ((currentState.datetime - currentState.connectedTime).TotalSeconds > 20)
+                if ((currentState.datetime - currentState.connectedTime).TotalSeconds > 20 && noGpsWarningFor != currentState.connectedTime)
                 {
+                    noGpsWarningFor = currentState.connectedTime;
                     currentState.AddMessage("No GPS connected, check cable!", "GCS");
                 }
             }
@@ -832,7 +837,7 @@ namespace GimbalControlPlugin
             if (base_mode > 0 && custom_mode >= 0)
             {
                 
-                DoCommandFast(MavCmd.DoSetMode, 1, (float)base_mode, (float)custom_mode, 0, 0, 0, 0);
+                DoCommandFast(sysid, compid, MavCmd.DoSetMode, 1, (float)base_mode, (float)custom_mode, 0, 0, 0, 0);
             }
             
             return false;

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Specialized;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using gdGCS;
 using GMap.NET;
@@ -151,7 +154,7 @@ namespace GimbalControlPlugin.Tests
         {
             f.Feed("V2_EXTENSION MessageType=0 sysReport.systemMode=0 sysReport.pitch=-30 sysReport.fov=25 sysReport.camera_type=21 sysReport.cam_temp=41.5 sysReport.bit_status=4");
             Assert.True(HostFixture.WaitFor(() => f.Ui(() => Find("BTN_CamModeStow").BackColor == Color.Green && f.Dock.gimbalMavIndication.CamPitch == -30)));
-            Assert.Equal(new[] { "50.46", "30.53", "150.0 m" }, f.Ui(() => new[] { Find("GND_CRS_Lat_Value").Text, Find("GND_CRS_Lon_Value").Text, Find("GND_CRS_Alt_Value").Text }));
+            Assert.Equal(new[] { "50.46000", "30.53000", "150.0 m" }, f.Ui(() => new[] { Find("GND_CRS_Lat_Value").Text, Find("GND_CRS_Lon_Value").Text, Find("GND_CRS_Alt_Value").Text }));
             string tip = f.Ui(() => f.Dock.toolTip.GetToolTip(Find("BTN_CamInfo")));
             Assert.Equal("Camera type: Colibri-2|System mode: STOW|CAM Temp(C): 41.5|CPU Temp(C): 0.0|BIT Report: Day sensor|", tip.Replace(Environment.NewLine, "|"));
 
@@ -168,6 +171,15 @@ namespace GimbalControlPlugin.Tests
             Assert.Equal(4, overlay.Polygons.First(p => p.Name == "Los").Points.Count);
             Assert.Contains(overlay.Polygons.ToArray(), p => p.Name == "Cone");
             Assert.Contains(overlay.Markers.ToArray(), m => m is GMap.NET.WindowsForms.Markers.GMapMarkerPTC && m.Position == new PointLatLng(50.46f, 30.53f));
+
+            // The tick changes the overlay on the UI thread, where the map paints it.
+            int uiThread = f.Ui(() => Thread.CurrentThread.ManagedThreadId);
+            var changedOn = new ConcurrentQueue<int>();
+            NotifyCollectionChangedEventHandler record = (s, e) => changedOn.Enqueue(Thread.CurrentThread.ManagedThreadId);
+            overlay.Markers.CollectionChanged += record;
+            Assert.True(HostFixture.WaitFor(() => changedOn.Count > 2));
+            overlay.Markers.CollectionChanged -= record;
+            Assert.All(changedOn, id => Assert.Equal(uiThread, id));
 
             f.Ui(() => f.Dock.Visible = false);
             Assert.True(HostFixture.WaitFor(() => overlay.Polygons.Count == 0 && overlay.Markers.Count == 0));
@@ -186,6 +198,23 @@ namespace GimbalControlPlugin.Tests
             Assert.True(HostFixture.WaitFor(() => f.Link.Commands(MavCmd.VTX_CONTROL).Count == 1));
             Assert.Equal(353f, f.Link.Commands(MavCmd.VTX_CONTROL)[0].Param1);
             Assert.Equal(1f, f.Link.Commands(MavCmd.PAYLOAD_POWER)[0].Param1);
+
+            // With the link lost, the failures are logged and the program goes on.
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(log);
+            f.Link.LinkLost = true;
+            try
+            {
+                f.Click("BTN_PayloadOff");
+                f.Click("BTN_VTX_On");
+                Assert.True(HostFixture.WaitFor(() => log.ToString().Contains("LOG DockJoystick. PayloadOff_Click link lost") && log.ToString().Contains("LOG DockJoystick. VTX_On Click link lost")));
+            }
+            finally
+            {
+                f.Link.LinkLost = false;
+                Console.SetOut(console);
+            }
         }
 
         [Fact]

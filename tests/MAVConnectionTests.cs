@@ -54,6 +54,11 @@ namespace GimbalControlPlugin.Tests
             Assert.Contains("[INFO]: Firmware hash: 0807060", state.GetMessages());
             Assert.Contains("[INFO]: Firmware version 1.12.3", state.GetMessages());
             Assert.Equal("[INFO]: Ready to fly", state.GetLastMessage());
+
+            // 20 s after connecting with no GPS_RAW_INT, the warning is shown once.
+            state.connectedTime = DateTime.Now.AddSeconds(-30);
+            Feed("HEARTBEAT sys=5", "HEARTBEAT sys=5");
+            Assert.Single(state.GetMessages(), m => m == "[GCS]: No GPS connected, check cable!");
         }
 
         [Fact]
@@ -91,12 +96,12 @@ namespace GimbalControlPlugin.Tests
         }
 
         [Fact]
-        public void PingIsAnsweredToTheTrackedVehicle()
+        public void PingIsAnsweredToItsSender()
         {
-            Feed("HEARTBEAT sys=7", "PING sys=7 TimeUsec=1000 Seq=42");
+            Feed("HEARTBEAT sys=7", "PING sys=9 comp=3 TimeUsec=1000 Seq=42");
 
             var reply = Assert.IsType<UasPing>(Assert.Single(link.Sent));
-            Assert.Equal(new ulong[] { 1000, 42, 7 }, new ulong[] { reply.TimeUsec, reply.Seq, reply.TargetSystem });
+            Assert.Equal(new ulong[] { 1000, 42, 9, 3 }, new ulong[] { reply.TimeUsec, reply.Seq, reply.TargetSystem, reply.TargetComponent });
         }
 
         [Fact]
@@ -180,9 +185,12 @@ namespace GimbalControlPlugin.Tests
         {
             mav.setFlightModeAndValidate("guided");
             mav.setFlightModeAndValidate("NO_SUCH_MODE");
+            mav.setFlightModeAndValidate(9, 2, "loiter");
 
-            var cmd = Assert.Single(link.Commands(MavCmd.DoSetMode));
-            Assert.Equal(new[] { 1f, 1f, 15f }, new[] { cmd.Param1, cmd.Param2, cmd.Param3 });
+            var cmds = link.Commands(MavCmd.DoSetMode);
+            Assert.Equal(2, cmds.Count);
+            Assert.Equal(new[] { 1f, 1f, 15f }, new[] { cmds[0].Param1, cmds[0].Param2, cmds[0].Param3 });
+            Assert.Equal(new[] { 9, 2, 12 }, new[] { cmds[1].TargetSystem, cmds[1].TargetComponent, (int)cmds[1].Param3 });
         }
 
         [Fact]

@@ -11,6 +11,10 @@ namespace GimbalControlPlugin.Tests
     public class TestTransport : MavLinkTextTransport
     {
         public readonly List<UasMessage> Sent = new List<UasMessage>();
+        /// <summary>
+        /// While set, sending throws as a lost link does.
+        /// </summary>
+        public bool LinkLost;
 
         public TestTransport() : base(TextReader.Null, TextWriter.Null)
         {
@@ -18,6 +22,8 @@ namespace GimbalControlPlugin.Tests
 
         public override void SendMessage(UasMessage msg)
         {
+            if (LinkLost)
+                throw new IOException("link lost");
             lock (Sent)
                 Sent.Add(msg);
         }
