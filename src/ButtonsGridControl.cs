@@ -50,10 +50,10 @@ namespace GimbalControlPlugin
             Graphics g = e.Graphics;
             g.SmoothingMode = SmoothingMode.AntiAlias;
 
-            var size = this.Width - 1;
+            var width = this.Width - 1;
             var height = this.Height - 1;
 
-            this.RenderDots(g, 0, 0, size, height);
+            this.RenderDots(g, 0, 0, width, height);
         }
 
         /// <summary>
@@ -124,5 +124,3 @@ namespace GimbalControlPlugin
     #endregion
 
 }
-
-#pragma warning restore
