@@ -12,9 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Drawing;
-using System.Linq;
-using System.Reflection;
-using System.Timers;
 using System.Windows.Forms;
 using Timer = System.Timers.Timer;
 
@@ -225,10 +222,10 @@ namespace GimbalControlPlugin
 
         private void Items_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            var count = GimbalTrackPoints.GetInstance().GetAll();
+            var points = GimbalTrackPoints.GetInstance().GetAll();
 
-            (pluginUI as GimbalControlDock).GimbalTrackPoints.Visible = count.Count > 0;
-            (pluginUI as GimbalControlDock).GimbalTrackPanel.Visible = count.Count > 0;
+            (pluginUI as GimbalControlDock).GimbalTrackPoints.Visible = points.Count > 0;
+            (pluginUI as GimbalControlDock).GimbalTrackPanel.Visible = points.Count > 0;
 
             // After any change to the list, the first item is reselected, but only when items
             // exist.
@@ -355,14 +352,14 @@ namespace GimbalControlPlugin
                 this.gimbaloverlay.Markers.Clear();
 
                 #region Track Marker
-                List<GimbalTrackPoint> count = GimbalTrackPoints.GetInstance().GetAll();
-                if (count.Count > 0)
+                List<GimbalTrackPoint> points = GimbalTrackPoints.GetInstance().GetAll();
+                if (points.Count > 0)
                 {
-                    for (int i = 0; i < count.Count; i++)
+                    for (int i = 0; i < points.Count; i++)
                     {
                         var selected = (i == SelectedSnapshotMarker);
                         // The selected snapshot is drawn red and every other snapshot white.
-                        this.gimbaloverlay.Markers.Add(new GMapMarkerTrackPoint(count[i].gndPoint, selected ? Color.Red : (Color?)Color.White));
+                        this.gimbaloverlay.Markers.Add(new GMapMarkerTrackPoint(points[i].gndPoint, selected ? Color.Red : Color.White));
                     }
                 }
                 #endregion
@@ -509,7 +506,7 @@ namespace GimbalControlPlugin
                                 {
                                     if (MainView.MavConnection.CurrentState.MountOrientation.IsValid && !float.IsNaN(MainView.MavConnection.CurrentState.MountOrientation.YawAbsolute) && MainView.MavConnection.CurrentState.MountOrientation.YawAbsolute != 0)
                                     {
-                                        _azimuth = (float)MainView.MavConnection.CurrentState.MountOrientation.YawAbsolute;
+                                        _azimuth = MainView.MavConnection.CurrentState.MountOrientation.YawAbsolute;
                                     }
                                     else
                                     {
@@ -532,18 +529,18 @@ namespace GimbalControlPlugin
 
                                 // The field of view is clamped to 1–90°, so the half-angle stays
                                 // at or below 45° and the cosine below never reaches zero.
-                                double _distance = Math.Min(90, Math.Max(1, _fov));
+                                double _clampedFov = Math.Min(90, Math.Max(1, _fov));
 
                                 // The sides are lengthened so the wedge's centre line reaches the
                                 // slant range. For example, 1000 m at a 60° field of view gives
                                 // 1000 / cos 30° ≈ 1155 m.
-                                _len = _len * (1 / Math.Cos((_distance * Math.PI / 180) * 0.5));
+                                _len = _len * (1 / Math.Cos((_clampedFov * Math.PI / 180) * 0.5));
 
                                 GMapPolygon poly = new GMapPolygon(new List<PointLatLng>()
                                         {
                                             new Utilities.PointLatLngAlt(MainView.MavConnection.CurrentState.VehiclePosition),
-                                            new Utilities.PointLatLngAlt(MainView.MavConnection.CurrentState.VehiclePosition).newpos(_azimuth + _distance * 0.5, _len),
-                                            new Utilities.PointLatLngAlt(MainView.MavConnection.CurrentState.VehiclePosition).newpos(_azimuth - _distance * 0.5, _len),
+                                            new Utilities.PointLatLngAlt(MainView.MavConnection.CurrentState.VehiclePosition).newpos(_azimuth + _clampedFov * 0.5, _len),
+                                            new Utilities.PointLatLngAlt(MainView.MavConnection.CurrentState.VehiclePosition).newpos(_azimuth - _clampedFov * 0.5, _len),
                                             new Utilities.PointLatLngAlt(MainView.MavConnection.CurrentState.VehiclePosition),
                                         }, "azimuth");
                                 poly.Fill = new SolidBrush(Color.FromArgb(40, Color.Green));
@@ -575,10 +572,10 @@ namespace GimbalControlPlugin
             try
             {
                 //  точка прицела
-                GMapMarkerPTC mGMapMarkerRallyPt = new GMapMarkerPTC(new PointLatLng(lat, lng), color);
-                mGMapMarkerRallyPt.ToolTipMode = GMap.NET.WindowsForms.MarkerTooltipMode.Never;
+                GMapMarkerPTC ptcMarker = new GMapMarkerPTC(new PointLatLng(lat, lng), color);
+                ptcMarker.ToolTipMode = GMap.NET.WindowsForms.MarkerTooltipMode.Never;
 
-                this.gimbaloverlay.Markers.Add(mGMapMarkerRallyPt);
+                this.gimbaloverlay.Markers.Add(ptcMarker);
             }
             catch (Exception)
             {
