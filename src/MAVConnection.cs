@@ -1,19 +1,11 @@
 using System;
-using System.Diagnostics;
-using System.CodeDom;
-using System.Threading.Tasks;
 using System.Text;
-using System.IO.Ports;
-using System.Net.Sockets;
 using Utilities;
 using GMap.NET;
 using MavLinkNet;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Linq;
-using System.Security.Cryptography;
 using gdGCS.GDMavlink;
-using System.Resources;
 
 namespace GimbalControlPlugin
 {
@@ -41,7 +33,7 @@ namespace GimbalControlPlugin
         { 
            get { 
                 if (currentState == null) { currentState = new MAVCurrentState(); }
-                return (MAVCurrentState)currentState; 
+                return currentState; 
            }
         }
 
@@ -429,17 +421,17 @@ namespace GimbalControlPlugin
                 case MavLinkNet.MavlinkMessageType.DISTANCE_SENSOR: //132
                     var laser = (message as UasDistanceSensor);
                     // CurrentDistance is in centimetres, so 250 becomes 2.5 m.
-                    currentState.dist_sensor = (laser.CurrentDistance * 1) / 100.0f;//cm to m
+                    currentState.dist_sensor = laser.CurrentDistance / 100.0f;//cm to m
                     break;
                 case MavLinkNet.MavlinkMessageType.ACTUATOR_CONTROL_TARGET:
-                    var actutrolCtrltargetMsg = (message as UasActuatorControlTarget);
-                    if (actutrolCtrltargetMsg.GroupMlx == 1)
+                    var actuatorControlTarget = (message as UasActuatorControlTarget);
+                    if (actuatorControlTarget.GroupMlx == 1)
                     {
-                        currentState.ActuatorControlTargetFW = actutrolCtrltargetMsg;
+                        currentState.ActuatorControlTargetFW = actuatorControlTarget;
                     }
-                    else if (actutrolCtrltargetMsg.GroupMlx == 0)
+                    else if (actuatorControlTarget.GroupMlx == 0)
                     {
-                        currentState.ActuatorControlTargetMC = actutrolCtrltargetMsg;
+                        currentState.ActuatorControlTargetMC = actuatorControlTarget;
                     }
                     break;
                 case MavLinkNet.MavlinkMessageType.ALTITUDE: //141
@@ -462,28 +454,27 @@ namespace GimbalControlPlugin
 
                     break;
                 case MavLinkNet.MavlinkMessageType.AUTOPILOT_VERSION: //148
-                    var temp = (message as UasAutopilotVersion);
-                    byte[] tempBytes = new byte[8];
+                    var version = (message as UasAutopilotVersion);
+                    byte[] customVersionBytes = new byte[8];
                     // Reverses the 8 FlightCustomVersion bytes before formatting them as hex. The
                     // first 7 hex characters are shown as the hash.
                     for(int i = 7; i >= 0; i--)
                     {
-                        tempBytes[Math.Abs(i-7)] = temp.FlightCustomVersion[i];
+                        customVersionBytes[7 - i] = version.FlightCustomVersion[i];
                     }
-                    string firmwareHash = "";
                     var sb = new StringBuilder();       
-                    for (int i = 0; i < tempBytes.Length; i++) {
-                        sb.Append(tempBytes[i].ToString("x2"));
+                    for (int i = 0; i < customVersionBytes.Length; i++) {
+                        sb.Append(customVersionBytes[i].ToString("x2"));
                     }    
-                    firmwareHash = sb.ToString().Substring(0, 7);
+                    string firmwareHash = sb.ToString().Substring(0, 7);
 
                     currentState.AddMessage("Firmware hash: " + firmwareHash, "INFO");
 
                     // FlightSwVersion packs major, minor and patch into its top three bytes. For
                     // example, 0x010C0300 gives 1.12.3.
-                    currentState.FwMajorVersion = temp.FlightSwVersion >> (8 * 3) & 0xFF;
-                    currentState.FwMinorVersion = temp.FlightSwVersion >> (8 * 2) & 0xFF;
-                    currentState.FwPatchVersion = temp.FlightSwVersion >> (8 * 1) & 0xFF;
+                    currentState.FwMajorVersion = version.FlightSwVersion >> (8 * 3) & 0xFF;
+                    currentState.FwMinorVersion = version.FlightSwVersion >> (8 * 2) & 0xFF;
+                    currentState.FwPatchVersion = version.FlightSwVersion >> (8 * 1) & 0xFF;
 
                     currentState.AddMessage("Firmware version " + currentState.FwMajorVersion + "." + currentState.FwMinorVersion + "." + currentState.FwPatchVersion, "INFO");
 
@@ -590,15 +581,15 @@ namespace GimbalControlPlugin
                             lock (currentState.gimbal_los_points)
                             {
                                 currentState.gimbal_los_points.Clear();
-                                var org_pos = v2ExtMsg.losReport;
-                                if (org_pos.upperLeftLat != 400)
-                                    currentState.gimbal_los_points.Add((PointLatLng)new PointLatLngAlt(org_pos.upperLeftLat, org_pos.upperLeftLon));
-                                if (org_pos.upperRightLat != 400)
-                                    currentState.gimbal_los_points.Add((PointLatLng)new PointLatLngAlt(org_pos.upperRightLat, org_pos.upperRightLon));
-                                if (org_pos.lowerRightLat != 400)
-                                    currentState.gimbal_los_points.Add((PointLatLng)new PointLatLngAlt(org_pos.lowerRightLat, org_pos.lowerRightLon));
-                                if (org_pos.lowerLeftLat != 400)
-                                    currentState.gimbal_los_points.Add((PointLatLng)new PointLatLngAlt(org_pos.lowerLeftLat, org_pos.lowerLeftLon));
+                                var losReport = v2ExtMsg.losReport;
+                                if (losReport.upperLeftLat != 400)
+                                    currentState.gimbal_los_points.Add(new PointLatLngAlt(losReport.upperLeftLat, losReport.upperLeftLon));
+                                if (losReport.upperRightLat != 400)
+                                    currentState.gimbal_los_points.Add(new PointLatLngAlt(losReport.upperRightLat, losReport.upperRightLon));
+                                if (losReport.lowerRightLat != 400)
+                                    currentState.gimbal_los_points.Add(new PointLatLngAlt(losReport.lowerRightLat, losReport.lowerRightLon));
+                                if (losReport.lowerLeftLat != 400)
+                                    currentState.gimbal_los_points.Add(new PointLatLngAlt(losReport.lowerLeftLat, losReport.lowerLeftLon));
                             }
                         }
 
@@ -612,11 +603,11 @@ namespace GimbalControlPlugin
                         {
                             UasDebugVect mavmsg = (message as UasDebugVect);
                             
-                            var nameee = new string(mavmsg.Name);
+                            var name = new string(mavmsg.Name);
                             
                             // The name is cut at the first NUL. Each name keeps only its latest
                             // vector.
-                            var namearray = nameee.Split('\0');
+                            var namearray = name.Split('\0');
                     
                             if (namearray.Length != 0)
                             {
@@ -646,7 +637,7 @@ namespace GimbalControlPlugin
 
                 case MavLinkNet.MavlinkMessageType.STATUSTEXT: //MAVLINK_MSG_ID_STATUSTEXT
                     {
-                    var severity = (byte)(int)(message as UasStatustext).Severity;
+                    var severity = (byte)(message as UasStatustext).Severity;
                     var text = new string((message as UasStatustext).Text);
                     int index = text.IndexOf('\0');
                     if (index != -1)
@@ -837,7 +828,7 @@ namespace GimbalControlPlugin
             if (base_mode > 0 && custom_mode >= 0)
             {
                 
-                DoCommandFast(sysid, compid, MavCmd.DoSetMode, 1, (float)base_mode, (float)custom_mode, 0, 0, 0, 0);
+                DoCommandFast(sysid, compid, MavCmd.DoSetMode, 1, base_mode, custom_mode, 0, 0, 0, 0);
             }
             
             return false;
@@ -847,7 +838,7 @@ namespace GimbalControlPlugin
         /// <summary>
         /// Gives NaN outside LOITER and GUIDED, and the guided yaw otherwise.
         /// </summary>
-        private float toggleLoiterYaw()
+        private float getLoiterYaw()
         {
             if (!(CurrentState.VehicleFlightMode.Contains("LOITER") || CurrentState.VehicleFlightMode.Contains("GUIDED"))) return float.NaN;
             return (float)CurrentState.GuidedPositionYaw;
@@ -865,17 +856,17 @@ namespace GimbalControlPlugin
         /// </summary>
         private bool checkTerrainCollision(PointLatLngAlt vehiclePosition, PointLatLngAlt targetPosition, int minHeight = 50)
         {
-            int targetDistance = (int)(vehiclePosition.GetDistance(targetPosition) / 50);
-            if (targetDistance == 0)
+            int steps = (int)(vehiclePosition.GetDistance(targetPosition) / 50);
+            if (steps == 0)
             {
                 return false;
             }
-            var lat_step = (float)(targetPosition.Lat - vehiclePosition.Lat) / targetDistance;
-            var lng_step = (float)(targetPosition.Lng - vehiclePosition.Lng) / targetDistance;
+            var lat_step = (float)(targetPosition.Lat - vehiclePosition.Lat) / steps;
+            var lng_step = (float)(targetPosition.Lng - vehiclePosition.Lng) / steps;
 
             float vehicleAltitude = (float)vehiclePosition.Alt;
 
-            for (int i = 0; i < targetDistance; i++)
+            for (int i = 0; i < steps; i++)
             {
                 float terrainAltitude = (float)srtm.getAltitude(vehiclePosition.Lat + (i * lat_step), vehiclePosition.Lng + (i * lng_step), 16).alt;
 
@@ -933,7 +924,7 @@ namespace GimbalControlPlugin
             // With no altitude given, the current AMSL altitude is kept. A given altitude is taken
             // relative to home and converted to AMSL.
             newLocation.alt = float.IsNaN(newAltitude) ? (float)CurrentState.VehicleAltitudeAMSL : (newAltitude + (float)CurrentState.VehicleHomeAltitude);
-            newLocation.p4 = float.IsNaN(platformYaw) ? toggleLoiterYaw() : platformYaw;
+            newLocation.p4 = float.IsNaN(platformYaw) ? getLoiterYaw() : platformYaw;
 
             float newRadius = loiterRadius;
             if (newLocation.lat == 0 || newLocation.lng == 0)
@@ -983,10 +974,10 @@ namespace GimbalControlPlugin
                     float homealt = (float)Utilities.srtm.getAltitude(CurrentState.HomePosition.Latitude, CurrentState.HomePosition.Longitude, 16).alt;
 
                     float terrain_height_amsl_m = (float)Utilities.srtm.getAltitude(newLocation.lat, newLocation.lng, 16).alt;
-                    float target_alt_amsl_m = terrain_height_amsl_m - homealt;
-                    float current_alt_amsl_m = CurrentState.VehicleAltitude;
+                    float target_alt_above_home_m = terrain_height_amsl_m - homealt;
+                    float current_alt_above_home_m = CurrentState.VehicleAltitude;
 
-                    if (target_alt_amsl_m > 0 && (current_alt_amsl_m - target_alt_amsl_m) < 35 && CurrentState.VehicleVTOL_Status == (uint)MavVtolState.Fw)
+                    if (target_alt_above_home_m > 0 && (current_alt_above_home_m - target_alt_above_home_m) < 35 && CurrentState.VehicleVTOL_Status == (uint)MavVtolState.Fw)
                     {
                         return;
                     }
