@@ -1,13 +1,11 @@
 using DarkUI.Controls;
 using DarkUI.Docking;
 using System;
-using System.Collections.Generic;
 using System.Windows.Forms;
 using gdGCS;
 using MavLinkNet;
 using System.Threading;
 using System.Drawing;
-using System.Reflection;
 
 namespace GimbalControlPlugin
 {
@@ -215,10 +213,8 @@ namespace GimbalControlPlugin
         {
             if (MainView.MavConnection != null)
             {
-                float cFOV = MainView.MavConnection.CurrentState.NV_FOV;
                 bool day = (MainView.MavConnection.CurrentState.NV_SensorState == 0);
-                float calcFOV = cFOV;
-                calcFOV += 10;
+                float calcFOV = MainView.MavConnection.CurrentState.NV_FOV + 10;
                 if (day)
                     calcFOV = calcFOV >= this.FOV_DAY_MAX ? this.FOV_DAY_MAX : calcFOV;
                 else
@@ -236,10 +232,8 @@ namespace GimbalControlPlugin
         {
             if (MainView.MavConnection != null)
             {
-                float cFOV = MainView.MavConnection.CurrentState.NV_FOV;
                 bool day = (MainView.MavConnection.CurrentState.NV_SensorState == 0);
-                float calcFOV = cFOV;
-                calcFOV -= 10;
+                float calcFOV = MainView.MavConnection.CurrentState.NV_FOV - 10;
                 if (day)
                     calcFOV = calcFOV <= this.FOV_DAY_MIN ? this.FOV_DAY_MIN : calcFOV;
                 else
@@ -290,13 +284,11 @@ namespace GimbalControlPlugin
                 // and nothing is sent.
                 if (distanceToMove > 10000)
                 {
-                    string distTxt = $"{distanceToMove * 1e-3:F1}";
-                    MessageColorManager.AddMessage($"Camera Refine Position too large: {distTxt}km", "GCS", "", "DockMessages", false);
+                    MessageColorManager.AddMessage($"Camera Refine Position too large: {distanceToMove * 1e-3:F1}km", "GCS", "", "DockMessages", false);
                     return;
                 }
                 
-                string distStr = $"{distanceToMove:F0}";
-                MessageColorManager.AddMessage($"Camera Refine Position by: {distStr}m sent", "GCS", "", "DockMessages", false);
+                MessageColorManager.AddMessage($"Camera Refine Position by: {distanceToMove:F0}m sent", "GCS", "", "DockMessages", false);
                 // The altitude and the last value are passed as NaN, so only latitude and
                 // longitude are refined.
                 Utilities.PointLatLngAlt newpos = origin.newpos(bearing, distanceToMove);
@@ -304,7 +296,7 @@ namespace GimbalControlPlugin
             }
             else
             {
-                MessageColorManager.AddMessage($"Refine Position:No valid camera location", "GCS", "", "DockMessages", false);
+                MessageColorManager.AddMessage("Refine Position:No valid camera location", "GCS", "", "DockMessages", false);
             }
         }
 
@@ -537,7 +529,7 @@ namespace GimbalControlPlugin
             gimbalMavIndication.Invalidate();
             // The indicator area is half the panel width plus the info and ground rows. For
             // example, a width of 227 gives 113 + 48 + 20 + 5 = 186.
-            OSJ_Panel.Height = (int)((float)OSJ_Panel.Width * 0.5f) + GND_Crs_Table.Height + BTN_CamInfo.Height + 5;
+            OSJ_Panel.Height = (int)(OSJ_Panel.Width * 0.5f) + GND_Crs_Table.Height + BTN_CamInfo.Height + 5;
 
             // Cam Info is hidden below a width of 170.
             BTN_CamInfo.Visible = OSJ_Panel.Width >= 170;
@@ -580,9 +572,9 @@ namespace GimbalControlPlugin
                         // A TripMode string property is read through reflection when the state
                         // type has one. Otherwise the numeric NV_Mode is mapped, and unknown codes
                         // give "" so no mode button lights.
-                        var myType = MainView.MavConnection.CurrentState.GetType();
-                        if (myType.GetProperty("TripMode") != null)
-                            vMode = (string)myType.GetProperty("TripMode").GetValue(MainView.MavConnection.CurrentState);
+                        var stateType = MainView.MavConnection.CurrentState.GetType();
+                        if (stateType.GetProperty("TripMode") != null)
+                            vMode = (string)stateType.GetProperty("TripMode").GetValue(MainView.MavConnection.CurrentState);
                         else
                         {
                             switch (MainView.MavConnection.CurrentState.NV_Mode)
@@ -640,8 +632,8 @@ namespace GimbalControlPlugin
         /// </summary>
         private void UpdateCameraInfoTooltip()
         {
-            var myType = MainView.MavConnection.CurrentState.GetType();
-            if (myType.GetProperty("NvSysReport") != null)
+            var stateType = MainView.MavConnection.CurrentState.GetType();
+            if (stateType.GetProperty("NvSysReport") != null)
             {
                 MavLinkNet.UasV2Extension.SysReport sysRep = MainView.MavConnection.CurrentState.NvSysReport;
                 System.Text.StringBuilder tip = new System.Text.StringBuilder();
@@ -661,7 +653,7 @@ namespace GimbalControlPlugin
                     default: break;
                 }
                 tip.AppendLine("Camera type: " + cmrType);
-                if (myType.GetProperty("TripMode") != null)
+                if (stateType.GetProperty("TripMode") != null)
                     tip.AppendLine("System mode: " + MainView.MavConnection.CurrentState.TripMode);
                 tip.AppendLine("CAM Temp(C): " + sysRep.cam_temp.ToString("0.0"));
                 tip.AppendLine("CPU Temp(C): " + sysRep.cpu_temp.ToString("0.0"));
@@ -1348,11 +1340,11 @@ namespace GimbalControlPlugin
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50F));
             this.tableLayoutPanel1.Controls.Add(this.BTN_PayloadOff, 3, 0);
             this.tableLayoutPanel1.Controls.Add(this.BTN_PayloadOn, 2, 0);
-            MainView gdGCS = MainView.GetInstance();
+            MainView mainView = MainView.GetInstance();
             int mvIndex = -1;
-            for (int i = 0; i < gdGCS.TopMenuToolStrip.Items.Count; i++)
+            for (int i = 0; i < mainView.TopMenuToolStrip.Items.Count; i++)
             {
-                if (gdGCS.TopMenuToolStrip.Items[i].Name == "sHealthIndicator" || gdGCS.TopMenuToolStrip.Items[i].Name == "Manual control over mavlink")
+                if (mainView.TopMenuToolStrip.Items[i].Name == "sHealthIndicator" || mainView.TopMenuToolStrip.Items[i].Name == "Manual control over mavlink")
                 {
                     mvIndex = i;
                     break;
@@ -1360,11 +1352,11 @@ namespace GimbalControlPlugin
             }
             if (mvIndex >= 0)
             {
-                gdGCS.TopMenuToolStrip.Items.Insert(mvIndex, this.BTN_ToggleJoystick);
+                mainView.TopMenuToolStrip.Items.Insert(mvIndex, this.BTN_ToggleJoystick);
             }
             else
             {
-                gdGCS.TopMenuToolStrip.Items.Add(this.BTN_ToggleJoystick);
+                mainView.TopMenuToolStrip.Items.Add(this.BTN_ToggleJoystick);
             }
             this.BTN_ToggleJoystick.Visible = true;
             this.BTN_ToggleJoystick.AutoSize = true;
